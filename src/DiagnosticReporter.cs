@@ -13,7 +13,7 @@ public class DiagnosticReporter
 		string hint = PingClient.UnscrambleLiteral("", 18);
 		try
 		{
-			if (ArrayUtil.b(fileNames))
+			if (ArrayUtil.IsEmpty(fileNames))
 			{
 				return true;
 			}
@@ -241,12 +241,12 @@ public class DiagnosticReporter
 		catch
 		{
 		}
-		RoleChecker.a();
+		RoleChecker.Initialize();
 		LogBlankLine();
-		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.e().ToString());
-		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.d().ToString());
-		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.c().ToString());
-		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.b().ToString());
+		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.IsAdministrator.ToString());
+		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.IsPowerUser.ToString());
+		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.IsUser.ToString());
+		LogInfo(LogPrefix + PingClient.UnscrambleLiteral("", 1) + RoleChecker.IsGuest.ToString());
 		NetworkDiagnostics networkDiagnostics = new NetworkDiagnostics();
 		networkDiagnostics.Initialize();
 		networkDiagnostics.Release();
@@ -468,32 +468,32 @@ public class DiagnosticReporter
 
 	protected static void LogBlankLine()
 	{
-		Publish(new LogEntry(Level.a, PingClient.UnscrambleLiteral("", 19)));
+		Publish(new LogEntry(Level.Info, PingClient.UnscrambleLiteral("", 19)));
 	}
 
 	protected static void LogInfo(string message)
 	{
-		Publish(new LogEntry(Level.a, message));
+		Publish(new LogEntry(Level.Info, message));
 	}
 
 	protected static void LogInfo(string message, bool flag)
 	{
-		Publish(new LogEntry(Level.a, message, flag));
+		Publish(new LogEntry(Level.Info, message, flag));
 	}
 
 	protected static void LogException(object source, string message)
 	{
-		Publish(new LogEntry(source, Level.h, message));
+		Publish(new LogEntry(source, Level.Error, message));
 	}
 
 	protected static void LogWarning(string message)
 	{
-		Publish(new LogEntry(Level.g, message));
+		Publish(new LogEntry(Level.Warning, message));
 	}
 
 	protected static void LogDebug(string message)
 	{
-		Publish(new LogEntry(Level.d, message));
+		Publish(new LogEntry(Level.Trace, message));
 	}
 
 	static DiagnosticReporter()

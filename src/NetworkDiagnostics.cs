@@ -950,15 +950,15 @@ public class NetworkDiagnostics : Logger, IHandler
             }
 
             /* Additional Items */
-            if (this.extraItems != null && this.extraItems.Count() > 0)
+            if (this.extraItems != null && this.extraItems.Count > 0)
             {
                 Logger.WriteInfo();
                 Logger.WriteErrorTagged(null, Logger.EmptyValue + "");
 
-                for (int index = 0; index < this.extraItems.Count(); index++)
+                for (int index = 0; index < this.extraItems.Count; index++)
                 {
-                    ValueHolder item = (ValueHolder)this.extraItems.Items()[index];
-                    Logger.WriteErrorTagged(item.Payload(), item.Label());
+                    ValueHolder item = (ValueHolder)this.extraItems.Items[index];
+                    Logger.WriteErrorTagged(item.Payload, item.Label);
                 } // LOOP
             }
         }
@@ -1063,9 +1063,9 @@ public class NetworkDiagnostics : Logger, IHandler
                         continue;
                     }
 
-                    if (String.Compare(address, entry.Value(), true) == 0)
+                    if (String.Compare(address, entry.Value, true) == 0)
                     {
-                        result = address + Logger.DebugTag + entry.Key();
+                        result = address + Logger.DebugTag + entry.Key;
                         break;
                     }
                 } // LOOP

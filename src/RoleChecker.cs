@@ -4,7 +4,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Security;
 using ComponentPro.Net;
-using ComponentPro.TraceRoute;
 
 public static class RoleChecker {
     private static Category category;

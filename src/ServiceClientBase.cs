@@ -86,6 +86,12 @@ public abstract class ServiceClientBase
         get { return this.bufferSize; }
     }
 
+    public static void ResetValuesEx()
+    {
+        DefaultMode = Option.None;
+        DefaultDate = DateTime.MinValue;
+    }
+
     public ServiceClientBase(ClientOptions options)
     {
         this.ConfiguredMode = Option.Http;

@@ -99,7 +99,7 @@ public class TagFilter
     private static string[] Normalize(string[] terms)
     {
         string[] result = new string[0];
-        if (ArrayUtil.b(terms))
+        if (ArrayUtil.IsEmpty(terms))
         {
             return result;
         }

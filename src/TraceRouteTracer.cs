@@ -26,6 +26,11 @@ public class TraceRouteTracer
 		hops = value;
 	}
 
+	public string GetStatus()
+	{
+		return status;
+	}
+
 	private void SetStatus(string value)
 	{
 		status = value;
