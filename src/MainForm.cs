@@ -68,7 +68,7 @@ public class MainForm : Form
         bar.Controls.Add(NewButton("Test service", delegate { Start(delegate { Show(Level.Info, "Service test: " + TestService(ClientOptions.Read("ServiceAddress", null))); }); }));
         bar.Controls.Add(new Label { Text = "URL:", AutoSize = true, Anchor = AnchorStyles.Left });
         bar.Controls.Add(this.urlBox);
-        bar.Controls.Add(NewButton("Open page", delegate { WebPagePreview.TryShowPage(this.urlBox.Text); }));
+        bar.Controls.Add(NewButton("Open page", delegate { Show(Level.Info, "Open page " + this.urlBox.Text + ": " + WebPagePreview.TryShowPage(this.urlBox.Text)); }));
         bar.Controls.Add(NewButton("About", delegate { new AboutDialog().ShowDialog(this); }));
 
         this.lines = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HeaderStyle = ColumnHeaderStyle.None };
@@ -103,7 +103,8 @@ public class MainForm : Form
             return;
         }
         Show(Level.Error, "Ping " + host + ": not reachable. " + pinger.ErrorMessage);
-        Show(Level.Detail, pinger.Details);
+        if (pinger.Details != null)
+            Show(Level.Detail, pinger.Details);
     }
 
     private void TraceHost(string host)
