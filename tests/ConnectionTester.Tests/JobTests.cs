@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
-using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
