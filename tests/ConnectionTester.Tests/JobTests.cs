@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -154,6 +155,30 @@ public class JobTests
 
         Assert.NotEqual(ErrorCode2.Success, result);
         Assert.Contains(entries, entry => entry.Level == Level.Error && entry.Message.Contains(typeof(EndpointNotFoundException).FullName));
+    }
+
+    [Fact]
+    public void OpenPageOfAUrlSucceeds()
+    {
+        bool opened = false;
+        Thread window = new Thread(() => opened = WebPagePreview.TryShowPage("http://127.0.0.1/")) { IsBackground = true };
+        window.SetApartmentState(ApartmentState.STA);
+        window.Start();
+
+        Assert.True(window.Join(TimeSpan.FromSeconds(30)), "TryShowPage is waiting on its failure dialog");
+        Assert.True(opened);
+    }
+
+    [Fact]
+    public void AboutDialogShowsAndClosesOnOk()
+    {
+        AboutDialog dialog = new AboutDialog();
+        dialog.Show();
+        Assert.True(dialog.Visible);
+
+        ((Button)dialog.CancelButton).PerformClick();
+
+        Assert.True(dialog.IsDisposed);
     }
 
     private static int FreePort()
