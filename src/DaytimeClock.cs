@@ -9,9 +9,9 @@ using System.Windows.Forms;
 public class DaytimeClock
 {
     public static readonly string Label = "(NTP) time.nist.gov";
-    private static readonly string DaytimeServer = "(Date/Time) time.nist.gov";
+    private static readonly string DaytimeServer = "time.nist.gov";
     private static readonly string DateTimeFormat = "dd-MMM-yy HH:mm:ss";
-    private static readonly string ShortDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+    private static readonly string ShortDateTimeFormat = "yy-MM-dd HH:mm:ss";
     public static readonly string Marker = "(HTTP) http://www2.terrain.com/";
     private DateTime datetime;
     private DateTime datetimeUtc;

@@ -247,7 +247,7 @@ public static partial class ExceptionFormatter
 				}
 				if (fileNotFoundException.FusionLog != null)
 				{
-					stringBuilder.AppendFormat(PingClient.UnscrambleLiteral("", 2) + fileNotFoundException.FusionLog, new object[0]);
+					stringBuilder.Append(PingClient.UnscrambleLiteral("", 2) + fileNotFoundException.FusionLog);
 					stringBuilder.AppendLine();
 				}
 				if (fileNotFoundException.TargetSite != null)

@@ -60,7 +60,7 @@ public static partial class ExceptionFormatter
 				}
 				if (exception.FusionLog != null)
 				{
-					stringBuilder.AppendFormat(PingClient.UnscrambleLiteral("", 8) + exception.FusionLog);
+					stringBuilder.Append(PingClient.UnscrambleLiteral("", 8) + exception.FusionLog);
 					stringBuilder.AppendLine();
 				}
 				if (exception.TargetSite != null)

@@ -106,6 +106,7 @@ public class HostPinger {
             if (stopwatch != null && stopwatch.IsRunning) {
                 stopwatch.Stop();
             }
+            IsPinging = false;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.ServiceModel.Security;
 
 public class LenientServiceClient : ServiceClientBase {
     // Variables
-    private static PingClient pingClient;
+    private PingClient pingClient;
     [NonSerialized] internal string debugLabel;
 
     // Methods

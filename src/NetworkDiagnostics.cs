@@ -73,7 +73,7 @@ public class NetworkDiagnostics : Logger, IHandler
         "Software\\ALTATEC\\Modules",
     };
 
-    public static readonly string RegistryKeyFormat = "Software\\{0}\\{1}\\Project";
+    public static readonly string RegistryKeyFormat = "{1}\\{0}\\Project";
     private static readonly string executableFolderValue = "ExecutableFolder";
     private static readonly int executableFolderFlag = 1;
 
@@ -508,7 +508,7 @@ public class NetworkDiagnostics : Logger, IHandler
 
         try
         {
-            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(secondaryProbeUrl));
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(secondaryProbeUrl));
             expectContinueSecondary = request.ServicePoint.Expect100Continue;
         }
         catch { }
@@ -1246,7 +1246,8 @@ public class NetworkDiagnostics : Logger, IHandler
                         {
                             if (localSocket != null)
                             {
-                                localSocket.Shutdown(SocketShutdown.Both);
+                                if (localSocket.Connected)
+                                    localSocket.Shutdown(SocketShutdown.Both);
                                 localSocket.Close();
                             }
                         }
@@ -1558,7 +1559,7 @@ public class NetworkDiagnostics : Logger, IHandler
 
             if (status != 0)
             {
-                cipherError = String.Format("NCrypt: Error %d Occured", status);
+                cipherError = String.Format("NCrypt: Error {0} Occured", status);
             }
             else
             {

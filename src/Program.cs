@@ -60,6 +60,7 @@ static class Program
                 if (exception != null && exception.GetType() == typeof(ValidationException))
                 {
                     showDialog = false;
+                    result = DialogResult.Ignore;
                 }
             }
 

@@ -78,7 +78,7 @@ public abstract class ServiceClientBase
             return;
 
         this.EndpointName = address;
-        this.dnsIdentity = this.EndpointName.Substring(3);
+        this.dnsIdentity = new Uri(this.EndpointName).Host;
     }
 
     public int BufferSize

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -39,6 +40,22 @@ public class JobTests
         Assert.Contains(HostResolver2.HostName, lines);
         Assert.Equal(Dns.GetHostName(), HostResolver2.HostName);
         Assert.Contains("WIN_SET_IPV4_SUPPORT" + Socket.OSSupportsIPv4, lines);
+        Assert.Contains(lines, line => line.StartsWith("GEOIP_RESOURCE_EXTENDED"));
+
+        // A module's registry key adds its entry to the report.
+        string moduleKey = "Software\\ALTATEC\\Modules\\ALTATEC_CLIENT";
+        using (RegistryKey machine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+        {
+            machine.CreateSubKey(moduleKey + "\\Project").SetValue("", "1");
+            try
+            {
+                Assert.True(RunReport().Count > lines.Count);
+            }
+            finally
+            {
+                machine.DeleteSubKeyTree(moduleKey);
+            }
+        }
     }
 
     [Fact]
@@ -65,6 +82,7 @@ public class JobTests
         pinger.Ping("127.0.0.1");
 
         Assert.True(pinger.IsReachable, pinger.ErrorMessage);
+        Assert.False(pinger.IsPinging);
     }
 
     [Fact]
@@ -140,6 +158,8 @@ public class JobTests
 
             Assert.NotEqual(ErrorCode2.Success, result);
             Assert.Contains(entries, entry => entry.Level == Level.Error && entry.Message.Contains(LicenceServer.Refusal));
+            // Closing the other client's channel leaves this one's in place.
+            Assert.Equal(result, client.GetState());
         }
         finally
         {
